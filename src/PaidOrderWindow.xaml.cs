@@ -1,0 +1,298 @@
+using Freeware;
+using Newtonsoft.Json;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using QRCodeGenerator.models;
+using QRCodeGenerator.Properties;
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using System.Windows.Media;
+using Image = System.Windows.Controls.Image;
+
+namespace QRCodeGenerator
+{
+    public partial class PaidOrderWindow : Window
+    {
+        string qrval = "";
+        public PaidOrderWindow(string orderid, string amount, string date, string transactionId, string qrbytes, string status, string color, string icon)
+        {
+            InitializeComponent();
+            try
+            {
+                LoadWindowPosition();
+                orderIdlbl.Text = orderid;
+                amountdisplayed.Text = amount;
+                datedisplayed.Text = date;
+                Transaction.Text = transactionId;
+                // The receipt later prints this raw value under "ID do PIX". It stays "" if an
+                // earlier line in this block threw.
+                qrval = qrbytes;
+                statuslbl.Text = status;
+                // ColorConverter throws on a colour string it cannot parse. The empty catch below
+                // then skips the remaining steps, so a bad colour leaves the amount uncoloured and
+                // the status icon unset.
+                statuslbl.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+                amountdisplayed.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+                // The icon is a path relative to the application folder. BaseDirectory already
+                // ends with a separator, so it is appended directly.
+                string filePath = AppDomain.CurrentDomain.BaseDirectory + icon;
+                this.statusIcon.Source = new ImageSourceConverter().ConvertFromString(filePath) as ImageSource;
+            }
+            catch(Exception ex) 
+            { 
+            }
+        }
+
+        private void LoadWindowPosition()
+        {
+            double left = Settings.Default.WindowLeft;
+            double top = Settings.Default.WindowTop;
+
+            // A saved position is restored only if the whole window fits inside the virtual
+            // screen, so a position saved on a monitor that is no longer attached does not open
+            // off-screen. At this point Width and Height are still the XAML values.
+            if (left >= 0 && top >= 0 &&
+                left + Width <= SystemParameters.VirtualScreenWidth &&
+                top + Height <= SystemParameters.VirtualScreenHeight)
+            {
+                this.Left = left;
+                this.Top = top;
+            }
+        }
+        private void backbtn_Click(object sender, RoutedEventArgs e)
+        {
+            // The position is saved before the list window opens, so the next window can read it
+            // back from Settings.
+            SaveWindowPosition();
+
+            // Open the orders list window
+            var mainWindow = new OrdersListWindow();
+            mainWindow.Show();
+
+            // Close this window
+            this.Close();
+        }
+        private void SaveWindowPosition()
+        {
+            Settings.Default.WindowLeft = this.Left;
+            Settings.Default.WindowTop = this.Top;
+            Settings.Default.WindowWidth = this.Width;
+            Settings.Default.WindowHeight = this.Height;
+            Settings.Default.Save();
+        }
+
+        /// <summary>
+        /// Any failure, such as a missing logo file, PDF save error or conversion error, is
+        /// swallowed, and then no print dialog appears.
+        /// </summary>
+        private void printbtn_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                MemoryStream memoryStream = GeneratePdf();
+
+                Stream stream2 = (Stream)memoryStream;
+
+                // Convert PDF to image using PDF2PNG library
+                byte[] imageBytes = Pdf2Png.Convert((Stream)stream2, 1, 300, null);
+
+                using (MemoryStream imageStream = new MemoryStream(imageBytes))
+                {
+                    // Set the image on an Image control
+                    BitmapImage bitmapImage = new BitmapImage();
+                    bitmapImage.BeginInit();
+                    bitmapImage.StreamSource = imageStream;
+                    bitmapImage.EndInit();
+                    System.Windows.Controls.Image yourimage = new System.Windows.Controls.Image();
+                    yourimage.Source = bitmapImage;
+                    // Create a PrintDialog
+                    PrintDialog printDialog = new PrintDialog();
+
+                    // The dated PDF copy has already been written to disk, even if the user
+                    // cancels here.
+                    if (printDialog.ShowDialog() == true)
+                    {
+                        // Specify the actual dimensions of your image
+                        double imageWidth = bitmapImage.Width;
+                        double imageHeight = bitmapImage.Height;
+
+                        // Create a DrawingVisual with the actual dimensions of the image
+                        DrawingVisual drawingVisual = new DrawingVisual();
+                        using (DrawingContext drawingContext = drawingVisual.RenderOpen())
+                        {
+                            drawingContext.DrawImage(bitmapImage, new System.Windows.Rect(0, 0, imageWidth, imageHeight));
+                        }
+
+                        // Print the drawingVisual
+                       
+                        printDialog.PrintVisual(drawingVisual, "Pix Recebido!");
+                    }
+                }
+            }
+            catch (Exception ex) 
+            {
+            }
+        }
+        private void Button_MouseMove(object sender, MouseEventArgs e)
+        {
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + "assets/logoutactive.png";
+            this.logouticon.Source = new ImageSourceConverter().ConvertFromString(filePath) as ImageSource;
+        }
+        private void Button_MouseLeave(object sender, MouseEventArgs e)
+        {
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + "assets/logoutnotactive.png";
+            this.logouticon.Source = new ImageSourceConverter().ConvertFromString(filePath) as ImageSource;
+        }
+
+        private void generateqrbtn_MouseLeave(object sender, MouseEventArgs e)
+        {
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + "assets/generateqriconnotactive.png";
+            this.qricon.Source = new ImageSourceConverter().ConvertFromString(filePath) as ImageSource;
+        }
+
+        private void generateqrbtn_MouseMove(object sender, MouseEventArgs e)
+        {
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + "assets/generateqriconactive.png";
+            this.qricon.Source = new ImageSourceConverter().ConvertFromString(filePath) as ImageSource;
+        }
+
+        private void generateqrbtn_Click(object sender, RoutedEventArgs e)
+        {
+            var mainWindow = new GenerateQrWindow();
+            mainWindow.Show();
+
+            // Close this window
+            this.Close();
+        }
+
+        private void logoutbtn_Click(object sender, RoutedEventArgs e)
+        {
+            var mainWindow = new confirmationpopuplogout();
+            // The window is modal, and this window stays open behind it.
+            mainWindow.ShowDialog();
+        }
+
+        public MemoryStream GeneratePdf()
+        {
+            PdfDocument pdfDocument = new PdfDocument();
+
+            // Create a new page
+            PdfPage page = pdfDocument.AddPage();
+
+            XFont titleFont = new XFont("Arial", 12.5, XFontStyle.Regular);
+            XFont normalFont = new XFont("Arial", 6, XFontStyle.Bold);
+            XFont normalFont1 = new XFont("Arial", 7, XFontStyle.Regular);
+            XFont normalFont2 = new XFont("Arial", 7, XFontStyle.Bold);
+            string imagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp_logo.png");
+            string logopath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "assets/logoforprint.png");
+            // Create a graphic context for drawing
+            using (XGraphics gfx = XGraphics.FromPdfPage(page))
+            {
+                string statusLabel1 = "Garredex Pay";
+
+                // This throws if the logo asset is missing, which aborts the whole receipt.
+                XImage image = XImage.FromFile(logopath);
+                
+                double height = image.PixelHeight;
+
+                // Every text rectangle below is labelY - 20 = 100 points tall, starting at its own
+                // y. Only the top-left anchor matters for single-line text.
+                double labelY = 120;
+                // Draw the image onto the PDF page
+                gfx.DrawImage(image, 80, 50);
+
+                gfx.DrawString(statusLabel1, normalFont, XBrushes.Black,
+                    new XRect(80, 80, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+                string statusLabel2 = "Pix Recebido!";
+
+                gfx.DrawString(statusLabel2, normalFont1, XBrushes.Black,
+                    new XRect(75, 100, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+                XPoint startPoint = new XPoint(20, 120);
+                XPoint endPoint = new XPoint(218, 120);
+                // A row of 50 asterisks at y = 120 acts as the separator under the header.
+                string dots = new string('*', 50);
+                gfx.DrawString(dots, normalFont, XBrushes.Black,
+                    new XRect(40, labelY , 50, labelY ), XStringFormats.TopLeft);
+                string statusLabel3 = "Valor: " + amountdisplayed.Text;
+
+                gfx.DrawString(statusLabel3, normalFont1, XBrushes.Black,
+                    new XRect(75, 130, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+                string statusLabel15 = "Número do Pedido: " + orderIdlbl.Text;
+
+                gfx.DrawString(statusLabel15, normalFont1, XBrushes.Black,
+                    new XRect(55, 145, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+                string statusLabel4 = "ID da Transação";
+
+                gfx.DrawString(statusLabel4, normalFont2, XBrushes.Black,
+                    new XRect(75, 165, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+
+                // For example, a transaction id abc1 prints as "#abc1".
+                string statusLabel5 = "#" + Transaction.Text;
+
+                gfx.DrawString(statusLabel5, normalFont1, XBrushes.Black,
+                    new XRect(65, 175, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+
+                string statusLabel6 = "ID do PIX";
+
+                gfx.DrawString(statusLabel6, normalFont2, XBrushes.Black,
+                    new XRect(85, 190, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+
+                string statusLabel7 = qrval ?? "";
+
+                gfx.DrawString(statusLabel7, normalFont1, XBrushes.Black,
+                    new XRect(45, 200, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
+                image.Dispose(); // Release resources associated with the image
+            }
+
+            // Delete the temporary image file
+            System.IO.File.Delete(imagePath);
+
+            // One file per calendar day, named in month-day-year order. Printing again on the same
+            // day overwrites that day's copy.
+            string fileName = "invoice" + DateTime.Today.ToString("MM-dd-yyyy") + ".pdf";
+            string filePath = AppContext.BaseDirectory + "Invoices\\" + fileName;
+            // The folder must exist before Save, because PdfDocument.Save does not create
+            // directories.
+            string directoryPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Invoices");
+
+            // Ensure the directory exists, create it if necessary
+            DirectoryInfo directoryInfo = new DirectoryInfo(directoryPath);
+            if (!directoryInfo.Exists)
+            {
+                directoryInfo.Create();
+            }
+            string savePath = filePath;
+            pdfDocument.Save(savePath);
+
+            // A second in-memory copy is returned for rasterising, so the caller does not reopen
+            // the saved file.
+            MemoryStream memoryStream = new MemoryStream();
+            pdfDocument.Save(memoryStream);
+
+            return memoryStream;
+          
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// Clicking on empty window area drags the window. DragMove needs the left button to still
+        /// be down.
+        /// </summary>
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ButtonState == MouseButtonState.Pressed)
+            {
+                DragMove();
+            }
+        }
+    }
+}
