@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using QRCodeGenerator.models;
+using QRCodeGenerator.Models;
 using QRCodeGenerator.Properties;
 using System;
 using System.IO;
@@ -184,10 +184,10 @@ namespace QRCodeGenerator
             // Create a new page
             PdfPage page = pdfDocument.AddPage();
 
-            XFont titleFont = new XFont("Arial", 12.5, XFontStyle.Regular);
-            XFont normalFont = new XFont("Arial", 6, XFontStyle.Bold);
-            XFont normalFont1 = new XFont("Arial", 7, XFontStyle.Regular);
-            XFont normalFont2 = new XFont("Arial", 7, XFontStyle.Bold);
+            XFont titleFont = new XFont("Arial", 12.5, XFontStyleEx.Regular);
+            XFont normalFont = new XFont("Arial", 6, XFontStyleEx.Bold);
+            XFont normalFont1 = new XFont("Arial", 7, XFontStyleEx.Regular);
+            XFont normalFont2 = new XFont("Arial", 7, XFontStyleEx.Bold);
             string imagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp_logo.png");
             string logopath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "assets/logoforprint.png");
             // Create a graphic context for drawing

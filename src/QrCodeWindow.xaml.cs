@@ -349,9 +349,9 @@ namespace QRCodeGenerator
             PdfPage page = document.AddPage();
 
             // Set the font to use for the document
-            XFont font = new XFont("Arial", 12.5, XFontStyle.Regular);
-            XFont subheading = new XFont("Arial", 6, XFontStyle.Bold);
-            XFont smalltext = new XFont("Arial", 7, XFontStyle.Regular);
+            XFont font = new XFont("Arial", 12.5, XFontStyleEx.Regular);
+            XFont subheading = new XFont("Arial", 6, XFontStyleEx.Bold);
+            XFont smalltext = new XFont("Arial", 7, XFontStyleEx.Regular);
 
 
             // Get the QR code image
