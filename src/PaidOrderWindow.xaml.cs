@@ -269,10 +269,9 @@ namespace QRCodeGenerator
             string savePath = filePath;
             pdfDocument.Save(savePath);
 
-            // A second in-memory copy is returned for rasterising, so the caller does not reopen
-            // the saved file.
-            MemoryStream memoryStream = new MemoryStream();
-            pdfDocument.Save(memoryStream);
+            // PDFsharp saves a document only once, so the in-memory copy returned for rasterising
+            // is read back from the saved file.
+            MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(savePath));
 
             return memoryStream;
           

@@ -262,7 +262,7 @@ namespace QRCodeGenerator
                 ActiveUser.UserEmail = readableemail;
 
                 var client = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Post, "https://api.checkout-service.example/login");
+                var request = new HttpRequestMessage(HttpMethod.Post, Properties.Settings.Default.ApiUrl + "/login");
                 request.Content = new StringContent(new Newtonsoft.Json.Linq.JObject { ["email"] = readableemail, ["password"] = readablepassword }.ToString(Newtonsoft.Json.Formatting.None));
                 request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
@@ -298,7 +298,7 @@ namespace QRCodeGenerator
             }
 
             var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Get, "https://api.checkout-service.example/status/" + transactionId);
+            var request = new HttpRequestMessage(HttpMethod.Get, Properties.Settings.Default.ApiUrl + "/status/" + transactionId);
             request.Headers.Add("Authorization", "Bearer " + ActiveUser.Token);
             var response = client.SendAsync(request).Result;
             response.EnsureSuccessStatusCode();
@@ -463,10 +463,9 @@ namespace QRCodeGenerator
 
 
 
-            MemoryStream stream = new MemoryStream();
-            // The stream's position is left at its end after saving; the caller passes it on as
-            // is.
-            document.Save(stream);
+            // PDFsharp saves a document only once, so the copy in memory is read back from the
+            // saved file.
+            MemoryStream stream = new MemoryStream(File.ReadAllBytes(appDirectory));
 
             return stream;
         }
