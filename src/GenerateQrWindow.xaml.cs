@@ -232,7 +232,7 @@ namespace QRCodeGenerator
                 ActiveUser.UserEmail = readableemail;
 
                 var client = new HttpClient();
-                var request = new HttpRequestMessage(HttpMethod.Post, "https://api.checkout-service.example/login");
+                var request = new HttpRequestMessage(HttpMethod.Post, Settings.Default.ApiUrl + "/login");
                 request.Content = new StringContent(new JObject { ["email"] = readableemail, ["password"] = readablepassword }.ToString());
                 request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 var response = client.SendAsync(request).Result;
@@ -351,7 +351,7 @@ namespace QRCodeGenerator
 
                     var val = txtValue.Text.Substring(3);
                     await Task.Delay(1000);
-                    var url = "https://api.checkout-service.example/generate";
+                    var url = Settings.Default.ApiUrl + "/generate";
                     var token = ActiveUser.Token;
                     // The token is only decoded here to read its expiry. ReadJwtToken throws on a
                     // malformed token, which lands in the outer catch.

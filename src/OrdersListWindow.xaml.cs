@@ -619,7 +619,7 @@ namespace QRCodeGenerator
             }
 
             var client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Get, "https://api.paygateway.example/status/" + transactionId);
+            var request = new HttpRequestMessage(HttpMethod.Get, Settings.Default.ApiUrl + "/status/" + transactionId);
             request.Headers.Add("Authorization", "Bearer " + ActiveUser.Token);
 
             // .Result blocks the calling thread until the reply arrives. From Grid_MouseDown that
@@ -750,7 +750,7 @@ namespace QRCodeGenerator
                 var client = new System.Net.Http.HttpClient();
 
                 var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post,
-                    "https://api.paygateway.example/login");
+                    Settings.Default.ApiUrl + "/login");
 
                 request.Content = new System.Net.Http.StringContent("{\"email\" : \"" + readableemail + "\",\"password\": \"" + readablepassword + "\"}");
 
@@ -820,7 +820,7 @@ namespace QRCodeGenerator
                     }
 
                     var client = new HttpClient();
-                    var request = new HttpRequestMessage(HttpMethod.Post, "https://api.paygateway.example/cancel");
+                    var request = new HttpRequestMessage(HttpMethod.Post, Settings.Default.ApiUrl + "/cancel");
                     request.Headers.Add("Authorization", "Bearer " + ActiveUser.Token);
                     request.Content = new StringContent("{\n\"transaction_id\" : \"" + data.TransactionId + "\"}");
                     request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
@@ -876,7 +876,7 @@ namespace QRCodeGenerator
                     }
 
                     var client = new HttpClient();
-                    var request = new HttpRequestMessage(HttpMethod.Post, "https://api.paygateway.example/cancel");
+                    var request = new HttpRequestMessage(HttpMethod.Post, Settings.Default.ApiUrl + "/cancel");
                     request.Headers.Add("Authorization", "Bearer " + ActiveUser.Token);
                     request.Content = new StringContent("{\n\"transaction_id\" : \"" + data.TransactionId + "\"}");
                     request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
