@@ -1,3 +1,4 @@
+using PdfSharp.Fonts;
 using System.Windows;
 
 namespace QRCodeGenerator
@@ -7,6 +8,11 @@ namespace QRCodeGenerator
     /// </summary>
     public partial class App : Application
     {
+        public App()
+        {
+            // PDFsharp resolves no font unless told to; the receipts use Arial from Windows.
+            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+        }
     }
 
 }

@@ -35,7 +35,7 @@ namespace QRCodeGenerator
         /// SecureString.
         /// </summary>
         private static byte[] entropy =
-            Encoding.Unicode.GetBytes("REPLACE_WITH_ENTROPY");
+            Encoding.Unicode.GetBytes("ENTROPY_PLACEHOLDER");
         private DateTime fromdate;
         private DateTime todate;
         private DispatcherTimer orderCancellationTimer;
