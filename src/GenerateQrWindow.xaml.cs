@@ -218,7 +218,10 @@ namespace QRCodeGenerator
         }
         
 
-        private async void RefreshToken()
+        /// <summary>
+        /// Any failure is passed on to the awaiting caller, so an expired token is never sent.
+        /// </summary>
+        private async Task RefreshToken()
         {
             try
             {
@@ -235,16 +238,16 @@ namespace QRCodeGenerator
                 var request = new HttpRequestMessage(HttpMethod.Post, Settings.Default.ApiUrl + "/login");
                 request.Content = new StringContent(new JObject { ["email"] = readableemail, ["password"] = readablepassword }.ToString());
                 request.Content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
-                var response = client.SendAsync(request).Result;
+                var response = await client.SendAsync(request);
                 response.EnsureSuccessStatusCode();
-                var responseBody = response.Content.ReadAsStringAsync().Result;
+                var responseBody = await response.Content.ReadAsStringAsync();
                 JObject jObject = JObject.Parse(responseBody);
                 string token = Convert.ToString(jObject["access_token"]);
                 ActiveUser.Token = token;
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -297,12 +300,12 @@ namespace QRCodeGenerator
                         orderNum = "#" + r;
                         if (orders != null && orders.Count > 0)
                         {
-                            // If the drawn number already exists, one replacement number is drawn.
+                            // If the drawn number already exists, one replacement number is drawn
+                            // from the same generator; a new one would share its time-based seed.
                             var orderexist = orders.FirstOrDefault(x => x.OrderId == orderNum);
 
                             if (orderexist != null)
                             {
-                                generator = new Random();
                                 r = generator.Next(0, 1000000).ToString("D6");
                                 orderNum = "#" + r;
                             }
@@ -354,10 +357,11 @@ namespace QRCodeGenerator
                     var url = Settings.Default.ApiUrl + "/generate";
                     var token = ActiveUser.Token;
                     // The token is only decoded here to read its expiry. ReadJwtToken throws on a
-                    // malformed token, which lands in the outer catch.
+                    // malformed token, and RefreshToken on a failed login; both land in the outer
+                    // catch.
                     if (IsJwtTokenExpired(ActiveUser.Token))
                     {
-                        RefreshToken();
+                        await RefreshToken();
                         token = ActiveUser.Token;
                     }
 

@@ -113,8 +113,8 @@ namespace QRCodeGenerator
                 if (orderToUpdate != null)
                 {
                     // CancelOrderList looks the order up in OrdersList, not in the list loaded
-                    // here. It also catches its own exceptions, so the XML update below still runs
-                    // after a failed request.
+                    // here. It throws when the order is not shown or the request fails, so then
+                    // nothing is written below.
                     await CancelOrderList(orderId);
                     // Stored in upper case. Grid_MouseEnter compares against exactly CANCELED,
                     // CANCELLED or paid, and the list renders any status that is neither pending
@@ -241,7 +241,7 @@ namespace QRCodeGenerator
                                 .Where(x => x.CreatedDate.Date >= DateTime.Now.AddDays(-10).Date)
                                 .OrderByDescending(x => x.CreatedDate);
 
-                            OrdersList = new List<OrderList>();
+                            var ordersList = new List<OrderList>();
 
                             foreach (var order in filteredOrders)
                             {
@@ -330,16 +330,22 @@ namespace QRCodeGenerator
                                 orderlist.CancelledDate = order.CancelledDate;
                                 orderlist.CancelledBy = order.CancelledBy;
 
-                                // Add the order to the OrdersList
-                                OrdersList.Add(orderlist);
+                                // Add the order to the new list
+                                ordersList.Add(orderlist);
+                            }
+                            // Built in full, then swapped in under the lock that the hover, click,
+                            // filter and export handlers take, so they never see a partial list.
+                            lock (exportLock)
+                            {
+                                OrdersList = ordersList;
                             }
 
                             Dispatcher.Invoke(() =>
                             {
                                 cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
                                 // The end of the range shown is the CreatedDate of the newest
-                                // listed order, not today.
-                                dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + OrdersList.OrderByDescending(x =>x.CreatedDate).FirstOrDefault().CreatedDate.ToString("dd.MM.yy");
+                                // listed order, or today when none is listed.
+                                dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + (OrdersList.OrderByDescending(x =>x.CreatedDate).FirstOrDefault()?.CreatedDate ?? DateTime.Now).ToString("dd.MM.yy");
                                 cardListView.IsTabStop = false;
                                 cardListView.IsEnabled = true;
                             }
@@ -355,7 +361,7 @@ namespace QRCodeGenerator
                             var filteredOrders = Orders
                                 .Where(x => x.CreatedDate.Date >= fromdate.Date && x.CreatedDate.Date <= todate.Date.Date);
 
-                            OrdersList = new List<OrderList>();
+                            var ordersList = new List<OrderList>();
 
                             foreach (var order in filteredOrders)
                             {
@@ -438,8 +444,12 @@ namespace QRCodeGenerator
                                 orderlist.CancelledDate = order.CancelledDate;
                                 orderlist.CancelledBy = order.CancelledBy;
 
-                                // Add the order to the OrdersList
-                                OrdersList.Add(orderlist);
+                                // Add the order to the new list
+                                ordersList.Add(orderlist);
+                            }
+                            lock (exportLock)
+                            {
+                                OrdersList = ordersList;
                             }
 
                             Dispatcher.Invoke(() =>
@@ -461,7 +471,7 @@ namespace QRCodeGenerator
                             var filteredOrders = Orders
                                 .Where(x => x.CreatedDate.Date >= DateTime.Now.AddDays(-10).Date);
 
-                            OrdersList = new List<OrderList>();
+                            var ordersList = new List<OrderList>();
 
                             foreach (var order in filteredOrders)
                             {
@@ -505,15 +515,19 @@ namespace QRCodeGenerator
                                 orderlist.CancelledDate = order.CancelledDate;
                                 orderlist.CancelledBy = order.CancelledBy;
 
-                                // Add the order to the OrdersList
-                                OrdersList.Add(orderlist);
+                                // Add the order to the new list
+                                ordersList.Add(orderlist);
+                            }
+                            lock (exportLock)
+                            {
+                                OrdersList = ordersList;
                             }
 
                             // Update the UI in the main thread
                             Dispatcher.Invoke(() =>
                             {
                                 cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
-                                dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + OrdersList.OrderByDescending(x => x.CreatedDate).FirstOrDefault().CreatedDate.ToString("dd.MM.yy");
+                                dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + (OrdersList.OrderByDescending(x => x.CreatedDate).FirstOrDefault()?.CreatedDate ?? DateTime.Now).ToString("dd.MM.yy");
                                 cardListView.IsTabStop = false;
                                 cardListView.IsEnabled = true;
                             }
@@ -525,7 +539,7 @@ namespace QRCodeGenerator
                             var filteredOrders = Orders
                                 .Where(x => x.CreatedDate.Date >= fromdate.Date && x.CreatedDate.Date <= todate.Date);
 
-                            OrdersList = new List<OrderList>();
+                            var ordersList = new List<OrderList>();
 
                             foreach (var order in filteredOrders)
                             {
@@ -569,8 +583,12 @@ namespace QRCodeGenerator
                                 orderlist.CancelledDate = order.CancelledDate;
                                 orderlist.CancelledBy = order.CancelledBy;
 
-                                // Add the order to the OrdersList
-                                OrdersList.Add(orderlist);
+                                // Add the order to the new list
+                                ordersList.Add(orderlist);
+                            }
+                            lock (exportLock)
+                            {
+                                OrdersList = ordersList;
                             }
 
                             // Update the UI in the main thread
@@ -752,7 +770,7 @@ namespace QRCodeGenerator
                 var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post,
                     Settings.Default.ApiUrl + "/login");
 
-                request.Content = new System.Net.Http.StringContent("{\"email\" : \"" + readableemail + "\",\"password\": \"" + readablepassword + "\"}");
+                request.Content = new System.Net.Http.StringContent(new JObject { ["email"] = readableemail, ["password"] = readablepassword }.ToString());
 
                 request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
 
@@ -789,8 +807,8 @@ namespace QRCodeGenerator
 
         /// <summary>
         /// Cancels at the service and updates only the in-memory OrderList. Writing to Data.xml is
-        /// left to the caller. The list stays disabled afterwards because this method never
-        /// re-enables it.
+        /// left to the caller, so any failure is passed on to it. The list stays disabled
+        /// afterwards because this method never re-enables it.
         /// </summary>
         public async Task CancelOrderList(string orderId)
         {
@@ -808,7 +826,7 @@ namespace QRCodeGenerator
                 await Task.Run(async () =>
                 {
                     // Looked up in the current OrdersList. An order outside the shown range gives
-                    // null, and the NullReferenceException is swallowed by the catch below.
+                    // null, and the NullReferenceException is passed on by the catch below.
                     var data = OrdersList.FirstOrDefault(x => x.OrderId == orderId);
 
                     string token = ActiveUser.Token;
@@ -843,7 +861,7 @@ namespace QRCodeGenerator
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
@@ -1176,8 +1194,17 @@ namespace QRCodeGenerator
                     var order = OrdersList.FirstOrDefault(x => x.OrderId == orderid.Text);
 
                     // The status is fetched live on every click, so the window opened matches the
-                    // service, not the cached list.
-                    var status = GetOrderStatus(order.TransactionId);
+                    // service, not the cached list. If the order is gone or the service can't be
+                    // reached, the click does nothing.
+                    List<string> status;
+                    try
+                    {
+                        status = GetOrderStatus(order.TransactionId);
+                    }
+                    catch (Exception ex)
+                    {
+                        return;
+                    }
 
                     if (status[0].ToLower() == "paid")
                     {
@@ -1375,6 +1402,10 @@ namespace QRCodeGenerator
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            // A logout closes this window without the buttons above, so both timers stop here too.
+            // The refresh timer does not exist until the first load has finished.
+            orderCancellationTimer.Stop();
+            refreshTimer?.Stop();
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

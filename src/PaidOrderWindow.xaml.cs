@@ -87,8 +87,8 @@ namespace QRCodeGenerator
         }
 
         /// <summary>
-        /// Any failure, such as a missing logo file, PDF save error or conversion error, is
-        /// swallowed, and then no print dialog appears.
+        /// On any failure, such as a missing logo file, PDF save error or conversion error, no
+        /// print dialog appears and a toast tells the user.
         /// </summary>
         private void printbtn_Click(object sender, RoutedEventArgs e)
         {
@@ -136,6 +136,7 @@ namespace QRCodeGenerator
             }
             catch (Exception ex) 
             {
+                Services.ToastService.ShowToast(this, "Ocorreu um erro ao imprimir");
             }
         }
         private void Button_MouseMove(object sender, MouseEventArgs e)

@@ -471,46 +471,54 @@ namespace QRCodeGenerator
         }
         private void generatebtn_Click(object sender, RoutedEventArgs e)
         {
-            var res = GeneratePdf();
-
-            Stream result = res;
-            // Page 1 of the PDF is rendered to PNG at 300 DPI.
-            byte[] pngBytes = Freeware.Pdf2Png.Convert(result, 1, 300,null);
-
-            using (MemoryStream imageStream = new MemoryStream(pngBytes))
+            try
             {
-                BitmapImage bmp = new BitmapImage();
-                bmp.BeginInit();
-                bmp.StreamSource = imageStream;
-                bmp.EndInit();
-                var img = new Image();
-                img.Source = bmp;
+                var res = GeneratePdf();
 
-                // Create a print dialog
-                var printDialog = new System.Windows.Controls.PrintDialog();
-                // The image is printed at bmp.Width and bmp.Height in device-independent units, so
-                // the printed size follows the PNG's pixel size and DPI.
-                if (printDialog.ShowDialog() == true)
+                Stream result = res;
+                // Page 1 of the PDF is rendered to PNG at 300 DPI.
+                byte[] pngBytes = Freeware.Pdf2Png.Convert(result, 1, 300,null);
+
+                using (MemoryStream imageStream = new MemoryStream(pngBytes))
                 {
-                    // Set the print area to the image size
-                    double imageWidth = bmp.Width;
-                    double imageHeight = bmp.Height;
+                    BitmapImage bmp = new BitmapImage();
+                    bmp.BeginInit();
+                    bmp.StreamSource = imageStream;
+                    bmp.EndInit();
+                    var img = new Image();
+                    img.Source = bmp;
 
-                    // Create a drawing visual
-                    DrawingVisual drawingVisual = new DrawingVisual();
-                    using (DrawingContext drawingContext = drawingVisual.RenderOpen())
+                    // Create a print dialog
+                    var printDialog = new System.Windows.Controls.PrintDialog();
+                    // The image is printed at bmp.Width and bmp.Height in device-independent units, so
+                    // the printed size follows the PNG's pixel size and DPI.
+                    if (printDialog.ShowDialog() == true)
                     {
-                        // Draw the image directly on the print area
-                        drawingContext.DrawImage(bmp, new System.Windows.Rect(0, 0, imageWidth, imageHeight));
+                        // Set the print area to the image size
+                        double imageWidth = bmp.Width;
+                        double imageHeight = bmp.Height;
+
+                        // Create a drawing visual
+                        DrawingVisual drawingVisual = new DrawingVisual();
+                        using (DrawingContext drawingContext = drawingVisual.RenderOpen())
+                        {
+                            // Draw the image directly on the print area
+                            drawingContext.DrawImage(bmp, new System.Windows.Rect(0, 0, imageWidth, imageHeight));
+                        }
+
+                        // Print the drawn image
+                        printDialog.PrintVisual(drawingVisual, "Pix QR Code");
                     }
 
-                    // Print the drawn image
-                    printDialog.PrintVisual(drawingVisual, "Pix QR Code");
+
                 }
-
-
             }
-
+            catch (Exception ex)
+            {
+                // With no network the QR image cannot be downloaded again; the user is told
+                // instead of the program stopping.
+                Services.ToastService.ShowToast(this, "Ocorreu um erro ao imprimir");
+            }
         }
 
         private void Button_MouseMove(object sender, MouseEventArgs e)
@@ -632,7 +640,9 @@ namespace QRCodeGenerator
 
         private void Window_Closed(object sender, EventArgs e)
         {
-         
+            // A logout or a system close shuts the window without the buttons above, so polling
+            // stops here too.
+            orderStatusUpdateTimer.Stop();
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
