@@ -18,8 +18,8 @@ namespace QRCodeGenerator
 {
     public partial class PaidOrderWindow : Window
     {
-        string qrval = "";
-        public PaidOrderWindow(string orderid, string amount, string date, string transactionId, string qrbytes, string status, string color, string icon)
+        string pixId = "";
+        public PaidOrderWindow(string orderid, string amount, string date, string transactionId, string pixId, string status, string color, string icon)
         {
             InitializeComponent();
             try
@@ -31,13 +31,13 @@ namespace QRCodeGenerator
                 Transaction.Text = transactionId;
                 // The receipt later prints this raw value under "ID do PIX". It stays "" if an
                 // earlier line in this block threw.
-                qrval = qrbytes;
+                this.pixId = pixId;
                 statuslbl.Text = status;
                 // ColorConverter throws on a colour string it cannot parse. The empty catch below
                 // then skips the remaining steps, so a bad colour leaves the amount uncoloured and
                 // the status icon unset.
-                statuslbl.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
-                amountdisplayed.Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+                statuslbl.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
+                amountdisplayed.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(color));
                 // The icon is a path relative to the application folder. BaseDirectory already
                 // ends with a separator, so it is appended directly.
                 string filePath = AppDomain.CurrentDomain.BaseDirectory + icon;
@@ -71,8 +71,8 @@ namespace QRCodeGenerator
             SaveWindowPosition();
 
             // Open the orders list window
-            var mainWindow = new OrdersListWindow();
-            mainWindow.Show();
+            var ordersListWindow = new OrdersListWindow();
+            ordersListWindow.Show();
 
             // Close this window
             this.Close();
@@ -96,10 +96,8 @@ namespace QRCodeGenerator
             {
                 MemoryStream memoryStream = GeneratePdf();
 
-                Stream stream2 = (Stream)memoryStream;
-
                 // Convert PDF to image using PDF2PNG library
-                byte[] imageBytes = Pdf2Png.Convert((Stream)stream2, 1, 300, null);
+                byte[] imageBytes = Pdf2Png.Convert(memoryStream, 1, 300, null);
 
                 using (MemoryStream imageStream = new MemoryStream(imageBytes))
                 {
@@ -108,8 +106,6 @@ namespace QRCodeGenerator
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = imageStream;
                     bitmapImage.EndInit();
-                    System.Windows.Controls.Image yourimage = new System.Windows.Controls.Image();
-                    yourimage.Source = bitmapImage;
                     // Create a PrintDialog
                     PrintDialog printDialog = new PrintDialog();
 
@@ -164,8 +160,8 @@ namespace QRCodeGenerator
 
         private void generateqrbtn_Click(object sender, RoutedEventArgs e)
         {
-            var mainWindow = new GenerateQrWindow();
-            mainWindow.Show();
+            var generateQrWindow = new GenerateQrWindow();
+            generateQrWindow.Show();
 
             // Close this window
             this.Close();
@@ -173,9 +169,9 @@ namespace QRCodeGenerator
 
         private void logoutbtn_Click(object sender, RoutedEventArgs e)
         {
-            var mainWindow = new confirmationpopuplogout();
+            var logout = new confirmationpopuplogout();
             // The window is modal, and this window stays open behind it.
-            mainWindow.ShowDialog();
+            logout.ShowDialog();
         }
 
         public MemoryStream GeneratePdf()
@@ -185,21 +181,18 @@ namespace QRCodeGenerator
             // Create a new page
             PdfPage page = pdfDocument.AddPage();
 
-            XFont titleFont = new XFont("Arial", 12.5, XFontStyleEx.Regular);
-            XFont normalFont = new XFont("Arial", 6, XFontStyleEx.Bold);
-            XFont normalFont1 = new XFont("Arial", 7, XFontStyleEx.Regular);
-            XFont normalFont2 = new XFont("Arial", 7, XFontStyleEx.Bold);
+            XFont subheading = new XFont("Arial", 6, XFontStyleEx.Bold);
+            XFont smalltext = new XFont("Arial", 7, XFontStyleEx.Regular);
+            XFont smallboldtext = new XFont("Arial", 7, XFontStyleEx.Bold);
             string imagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "temp_logo.png");
             string logopath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "assets/logoforprint.png");
             // Create a graphic context for drawing
             using (XGraphics gfx = XGraphics.FromPdfPage(page))
             {
-                string statusLabel1 = "Garredex Pay";
+                string garredexPayText = "Garredex Pay";
 
                 // This throws if the logo asset is missing, which aborts the whole receipt.
                 XImage image = XImage.FromFile(logopath);
-                
-                double height = image.PixelHeight;
 
                 // Every text rectangle below is labelY - 20 = 100 points tall, starting at its own
                 // y. Only the top-left anchor matters for single-line text.
@@ -207,45 +200,43 @@ namespace QRCodeGenerator
                 // Draw the image onto the PDF page
                 gfx.DrawImage(image, 80, 50);
 
-                gfx.DrawString(statusLabel1, normalFont, XBrushes.Black,
+                gfx.DrawString(garredexPayText, subheading, XBrushes.Black,
                     new XRect(80, 80, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
-                string statusLabel2 = "Pix Recebido!";
+                string receivedText = "Pix Recebido!";
 
-                gfx.DrawString(statusLabel2, normalFont1, XBrushes.Black,
+                gfx.DrawString(receivedText, smalltext, XBrushes.Black,
                     new XRect(75, 100, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
-                XPoint startPoint = new XPoint(20, 120);
-                XPoint endPoint = new XPoint(218, 120);
                 // A row of 50 asterisks at y = 120 acts as the separator under the header.
-                string dots = new string('*', 50);
-                gfx.DrawString(dots, normalFont, XBrushes.Black,
+                string stars = new string('*', 50);
+                gfx.DrawString(stars, subheading, XBrushes.Black,
                     new XRect(40, labelY , 50, labelY ), XStringFormats.TopLeft);
-                string statusLabel3 = "Valor: " + amountdisplayed.Text;
+                string amountText = "Valor: " + amountdisplayed.Text;
 
-                gfx.DrawString(statusLabel3, normalFont1, XBrushes.Black,
+                gfx.DrawString(amountText, smalltext, XBrushes.Black,
                     new XRect(75, 130, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
-                string statusLabel15 = "Número do Pedido: " + orderIdlbl.Text;
+                string ordernumbertext = "Número do Pedido: " + orderIdlbl.Text;
 
-                gfx.DrawString(statusLabel15, normalFont1, XBrushes.Black,
+                gfx.DrawString(ordernumbertext, smalltext, XBrushes.Black,
                     new XRect(55, 145, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
-                string statusLabel4 = "ID da Transação";
+                string transactionIdLabel = "ID da Transação";
 
-                gfx.DrawString(statusLabel4, normalFont2, XBrushes.Black,
+                gfx.DrawString(transactionIdLabel, smallboldtext, XBrushes.Black,
                     new XRect(75, 165, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
 
                 // For example, a transaction id abc1 prints as "#abc1".
-                string statusLabel5 = "#" + Transaction.Text;
+                string transactionIdText = "#" + Transaction.Text;
 
-                gfx.DrawString(statusLabel5, normalFont1, XBrushes.Black,
+                gfx.DrawString(transactionIdText, smalltext, XBrushes.Black,
                     new XRect(65, 175, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
 
-                string statusLabel6 = "ID do PIX";
+                string pixIdLabel = "ID do PIX";
 
-                gfx.DrawString(statusLabel6, normalFont2, XBrushes.Black,
+                gfx.DrawString(pixIdLabel, smallboldtext, XBrushes.Black,
                     new XRect(85, 190, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
 
-                string statusLabel7 = qrval ?? "";
+                string pixIdText = pixId ?? "";
 
-                gfx.DrawString(statusLabel7, normalFont1, XBrushes.Black,
+                gfx.DrawString(pixIdText, smalltext, XBrushes.Black,
                     new XRect(45, 200, page.Width - 20, labelY - 20), XStringFormats.TopLeft);
                 image.Dispose(); // Release resources associated with the image
             }
@@ -267,12 +258,11 @@ namespace QRCodeGenerator
             {
                 directoryInfo.Create();
             }
-            string savePath = filePath;
-            pdfDocument.Save(savePath);
+            pdfDocument.Save(filePath);
 
             // PDFsharp saves a document only once, so the in-memory copy returned for rasterising
             // is read back from the saved file.
-            MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(savePath));
+            MemoryStream memoryStream = new MemoryStream(File.ReadAllBytes(filePath));
 
             return memoryStream;
           
