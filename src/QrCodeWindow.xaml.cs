@@ -77,7 +77,7 @@ namespace QRCodeGenerator
         // Update order every 5 seconds
         DispatcherTimer orderStatusUpdateTimer;
 
-        private static object exportLock = new object();
+        private static object statusCheckLock = new object();
 
         //EVERYTHING RELATED TO GETTING ORDER STATUS
         private async Task UpdateOrderStatus()
@@ -87,17 +87,17 @@ namespace QRCodeGenerator
                 // The lock is static, so it serializes the status check across every open instance
                 // of this window. All work inside it runs synchronously, because an await cannot
                 // appear inside a lock block.
-                lock (exportLock)
+                lock (statusCheckLock)
                 {
                     // If the file cannot be read, this is an empty list; the lookup below then
                     // yields null, and the throw that follows is swallowed by the outer catch.
                     var orders = LoadCardsWithOrders();
 
-                    var awaitingPaymentOrders = orders.FirstOrDefault(x => x.OrderId == ordernum);
+                    var order = orders.FirstOrDefault(x => x.OrderId == ordernum);
                     
                         // This is a blocking HTTP call. Since the tick handler runs on the
                         // dispatcher, the UI waits until the response arrives.
-                        var res = GetOrderStatus(awaitingPaymentOrders.TransactionId);
+                        var res = GetOrderStatus(order.TransactionId);
                         var status = res[0];
                         var pixid = res[1];
                         this.Dispatcher.Invoke(() =>
@@ -110,7 +110,7 @@ namespace QRCodeGenerator
                                 // window can load the same position.
                                 SaveWindowPosition();
 
-                                var paid = new PaidOrderWindow(awaitingPaymentOrders.OrderId, awaitingPaymentOrders.Amount, awaitingPaymentOrders.CreatedDateString, awaitingPaymentOrders.TransactionId, pixid, "PAGO", "#02B966", "/assets/paid.png");
+                                var paid = new PaidOrderWindow(order.OrderId, order.Amount, order.CreatedDateString, order.TransactionId, pixid, "PAGO", "#02B966", "/assets/paid.png");
                                 try
                                 {
                                     // The timer is stopped before Close, so no tick can fire
@@ -288,13 +288,11 @@ namespace QRCodeGenerator
         /// </summary>
         private List<string> GetOrderStatus(string transactionId)
         {
-            var token = ActiveUser.Token;
             if (IsJwtTokenExpired(ActiveUser.Token))
             {
                 // RefreshToken does its work synchronously before returning, so the new token is
-                // already in place when the next line reads it.
+                // already in place when the request below reads it.
                 RefreshToken();
-                token = ActiveUser.Token;
             }
 
             var client = new HttpClient();
@@ -349,13 +347,12 @@ namespace QRCodeGenerator
             PdfPage page = document.AddPage();
 
             // Set the font to use for the document
-            XFont font = new XFont("Arial", 12.5, XFontStyleEx.Regular);
             XFont subheading = new XFont("Arial", 6, XFontStyleEx.Bold);
             XFont smalltext = new XFont("Arial", 7, XFontStyleEx.Regular);
 
 
             // Get the QR code image
-            byte[] imageBytes = new byte[2];
+            byte[] imageBytes;
             using (WebClient client = new WebClient())
             {
                 // The QR image is downloaded again from its URL, so printing needs network access.
@@ -380,7 +377,6 @@ namespace QRCodeGenerator
                 // Add Garredex Pay Text
                 string garredexPayText = "Garredex Pay";
                 var garredeximg = XImage.FromFile(assetFolderPath);
-                double garredeximgHeight = garredeximg.PixelHeight;
                 double gfxheight = 120;
 
                 // Define the position to draw the image
@@ -396,9 +392,6 @@ namespace QRCodeGenerator
 
                 // Draw Dashed Lines
 
-                XPoint lineStart = new XPoint(20, gfxheight);
-                XPoint lineEnd = new XPoint(218, gfxheight);
-
                 string stars = new string('*', 50);
                 // The 50 stars are drawn inside a box 50 points wide at y=120, separating the
                 // header from the order details.
@@ -408,13 +401,12 @@ namespace QRCodeGenerator
                 string amountText = $"Valor: R${amount}";
                 gfx.DrawString(amountText, smalltext, XBrushes.Black, new XRect(75, 130, page.Width - 20, gfxheight - 20), XStringFormats.TopLeft);
 
-                string orderamounttext = $"Número do Pedido: {ordernum}";
-                gfx.DrawString(orderamounttext, smalltext, XBrushes.Black, new XRect(55, 145, page.Width - 20, gfxheight - 20), XStringFormats.TopLeft);
+                string ordernumbertext = $"Número do Pedido: {ordernum}";
+                gfx.DrawString(ordernumbertext, smalltext, XBrushes.Black, new XRect(55, 145, page.Width - 20, gfxheight - 20), XStringFormats.TopLeft);
 
 
                 // Draw the QR code image
                 XImage xImg = XImage.FromFile(tempImagePath);
-                double imgHeight = xImg.PixelHeight * 0.9;
                 gfx.DrawImage(xImg, 55, 165);
 
                 // Other texts
@@ -458,14 +450,13 @@ namespace QRCodeGenerator
             // Save the document
 
 
-            string appDirectory = pdfPath;
-            document.Save(appDirectory);
+            document.Save(pdfPath);
 
 
 
             // PDFsharp saves a document only once, so the copy in memory is read back from the
             // saved file.
-            MemoryStream stream = new MemoryStream(File.ReadAllBytes(appDirectory));
+            MemoryStream stream = new MemoryStream(File.ReadAllBytes(pdfPath));
 
             return stream;
         }
@@ -475,9 +466,8 @@ namespace QRCodeGenerator
             {
                 var res = GeneratePdf();
 
-                Stream result = res;
                 // Page 1 of the PDF is rendered to PNG at 300 DPI.
-                byte[] pngBytes = Freeware.Pdf2Png.Convert(result, 1, 300,null);
+                byte[] pngBytes = Freeware.Pdf2Png.Convert(res, 1, 300,null);
 
                 using (MemoryStream imageStream = new MemoryStream(pngBytes))
                 {
@@ -485,8 +475,6 @@ namespace QRCodeGenerator
                     bmp.BeginInit();
                     bmp.StreamSource = imageStream;
                     bmp.EndInit();
-                    var img = new Image();
-                    img.Source = bmp;
 
                     // Create a print dialog
                     var printDialog = new System.Windows.Controls.PrintDialog();
