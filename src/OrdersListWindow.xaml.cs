@@ -342,7 +342,7 @@ namespace QRCodeGenerator
 
                             Dispatcher.Invoke(() =>
                             {
-                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
+                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate);
                                 // The end of the range shown is the CreatedDate of the newest
                                 // listed order, or today when none is listed.
                                 dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + (OrdersList.OrderByDescending(x =>x.CreatedDate).FirstOrDefault()?.CreatedDate ?? DateTime.Now).ToString("dd.MM.yy");
@@ -359,7 +359,7 @@ namespace QRCodeGenerator
                             Orders = LoadCardsWithOrders();
                             // Filter the orders by dates
                             var filteredOrders = Orders
-                                .Where(x => x.CreatedDate.Date >= fromdate.Date && x.CreatedDate.Date <= todate.Date.Date);
+                                .Where(x => x.CreatedDate.Date >= fromdate.Date && x.CreatedDate.Date <= todate.Date);
 
                             var ordersList = new List<OrderList>();
 
@@ -406,9 +406,7 @@ namespace QRCodeGenerator
                                 {
                                     orderlist.OrderStatus = order.OrderStatus;
                                     orderlist.PaymentId = order.PaymentId;
-                                    orderlist.OrderStatus = order.OrderStatus;
-                                    orderlist.PaymentId = order.PaymentId;
-                              
+
                                     if (orderlist.OrderStatus.Contains("AWAITING_PAYMENT"))
                                     {
                                         orderlist.Status = ("/assets/pending.png");
@@ -454,7 +452,7 @@ namespace QRCodeGenerator
 
                             Dispatcher.Invoke(() =>
                             {
-                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
+                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate);
                                 dates.Text = fromdate.ToString("dd.MM.yy") + " - " + todate.ToString("dd.MM.yy");
                                 cardListView.IsTabStop = false;
                                 cardListView.IsEnabled = true;
@@ -526,7 +524,7 @@ namespace QRCodeGenerator
                             // Update the UI in the main thread
                             Dispatcher.Invoke(() =>
                             {
-                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
+                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate);
                                 dates.Text = DateTime.Now.AddDays(-10).ToString("dd.MM.yy") + " - " + (OrdersList.OrderByDescending(x => x.CreatedDate).FirstOrDefault()?.CreatedDate ?? DateTime.Now).ToString("dd.MM.yy");
                                 cardListView.IsTabStop = false;
                                 cardListView.IsEnabled = true;
@@ -594,7 +592,7 @@ namespace QRCodeGenerator
                             // Update the UI in the main thread
                             Dispatcher.Invoke(() =>
                             {
-                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate); ;
+                                cardListView.ItemsSource = OrdersList.OrderByDescending(x => x.CreatedDate);
                                 dates.Text = fromdate.ToString("dd.MM.yy") + " - " + todate.ToString("dd.MM.yy");
                                 cardListView.IsTabStop = false;
                                 cardListView.IsEnabled = true;
@@ -626,14 +624,11 @@ namespace QRCodeGenerator
         /// </summary>
         private List<string> GetOrderStatus(string transactionId)
         {
-            string token = ActiveUser.Token;
-
             // RefreshToken has no await inside, so it runs to completion here and ActiveUser.Token
-            // already holds the new value on the next line.
+            // already holds the new value when the request below reads it.
             if (IsJwtTokenExpired(ActiveUser.Token))
             {
                 RefreshToken();
-                token = ActiveUser.Token;
             }
 
             var client = new HttpClient();
@@ -829,12 +824,9 @@ namespace QRCodeGenerator
                     // null, and the NullReferenceException is passed on by the catch below.
                     var data = OrdersList.FirstOrDefault(x => x.OrderId == orderId);
 
-                    string token = ActiveUser.Token;
-
                     if (IsJwtTokenExpired(ActiveUser.Token))
                     {
                         RefreshToken();
-                        token = ActiveUser.Token;
                     }
 
                     var client = new HttpClient();
@@ -885,12 +877,9 @@ namespace QRCodeGenerator
                 {
                     var data = OrdersList.FirstOrDefault(x => x.OrderId == orderId);
 
-                    string token = ActiveUser.Token;
-
                     if (IsJwtTokenExpired(ActiveUser.Token))
                     {
                         RefreshToken();
-                        token = ActiveUser.Token;
                     }
 
                     var client = new HttpClient();
@@ -1150,7 +1139,7 @@ namespace QRCodeGenerator
             {
                 SaveWindowPosition();
                 // Open the second window
-                GenerateQrWindow window2 = new GenerateQrWindow();             
+                GenerateQrWindow generateQrWindow = new GenerateQrWindow();             
 
                 try
                 {
@@ -1160,14 +1149,14 @@ namespace QRCodeGenerator
                     // before switching windows.
                     refreshTimer.Stop();
                 }
-                catch (Exception stopTimeerex)
+                catch (Exception)
                 {
 
                 }
 
                 // The next window is shown before Close so at least one window stays open
                 // throughout the switch.
-                window2.Show();
+                generateQrWindow.Show();
 
                 // Close the current window
                 Close();
@@ -1187,11 +1176,11 @@ namespace QRCodeGenerator
                 {
                     // Find the descriptionTB TextBlock inside the Grid
 
-                    var orderid = FindChild<TextBlock>(grid, "orderIdlbl");
+                    var orderIdTextBlock = FindChild<TextBlock>(grid, "orderIdlbl");
 
                     // The order id is read from the item's orderIdlbl text, then matched against
                     // OrdersList.
-                    var order = OrdersList.FirstOrDefault(x => x.OrderId == orderid.Text);
+                    var order = OrdersList.FirstOrDefault(x => x.OrderId == orderIdTextBlock.Text);
 
                     // The status is fetched live on every click, so the window opened matches the
                     // service, not the cached list. If the order is gone or the service can't be
@@ -1220,7 +1209,7 @@ namespace QRCodeGenerator
                             orderCancellationTimer.Stop();
                             refreshTimer.Stop();
                         }
-                        catch (Exception stopTimeerex)
+                        catch (Exception)
                         {
 
                         }
@@ -1244,7 +1233,7 @@ namespace QRCodeGenerator
                             orderCancellationTimer.Stop();
                             refreshTimer.Stop();
                         }
-                        catch (Exception stopTimeerex)
+                        catch (Exception)
                         {
 
                         }
