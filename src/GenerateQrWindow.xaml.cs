@@ -119,20 +119,18 @@ namespace QRCodeGenerator
 
                 try
                 {
-                    decimal bothamount;
-                    bothamount = 0;
+                    decimal amount = 0;
                     var value = textBox.Text.Replace("R$ ", "");
                     value = value.Replace(".", "");
                     value = value.Replace(",", "");
                     // If parsing fails, the amount stays 0, so the box resets to "R$ 0,00" rather
                     // than throwing.
-                    decimal.TryParse(value, out bothamount);
+                    decimal.TryParse(value, out amount);
 
                     // The digits are read as cents. Typing 5 into "R$ 0,00" gives "R$ 0,005",
                     // which strips to "0005" = 5 and becomes "R$ 0,05". Typing 0 next gives
                     // "00050" = 50, shown as "R$ 0,50".
-                    string moncet = "R$ " + (bothamount / 100).ToString("N2", CultureInfo.GetCultureInfo("pt-BR"));
-                    textBox.Text = moncet;
+                    textBox.Text = "R$ " + (amount / 100).ToString("N2", CultureInfo.GetCultureInfo("pt-BR"));
                     // Moving the caret to the end makes the next keystroke append a digit instead
                     // of inserting it in the middle of the formatted text.
                     textBox.CaretIndex = textBox.Text.Length;
